@@ -1127,6 +1127,7 @@ namespace AMG
                                     {
                                         CurrentVisualStyle = VisualStyle.Normal;
                                     }
+                                    bloom.Settings = BloomSettings.PresetSettings[bloomSettingsIndex];
                                 }
 
                                 {
@@ -1765,6 +1766,7 @@ namespace AMG
             csw.m_CWEffect_View.SetValue(Camera.View);
             csw.m_TextureParameter.SetValue(csw.m_WallTexture);
 
+            csw.m_CurOffset += CreditsStarWall.m_ScrollSpeed;
             csw.m_CWEffect_UOffset.SetValue(-csw.m_CurOffset);
 
             if(m_FireworksManager != null)
@@ -1840,19 +1842,23 @@ namespace AMG
                         else if (item.m_Name == "Yellow Key")
                         {
                             CurrentVisualStyle = VisualStyle.Neo;
+                            bloomSettingsIndex = 2;
                         }
                         else if (item.m_Name == "Blue Key")
                         {
                             CurrentVisualStyle = VisualStyle.Midnight;
+                            bloomSettingsIndex = 0;
                         }
                         else if (item.m_Name == "Red Key")
                         {
                             CurrentVisualStyle = VisualStyle.Normal;
+                            bloomSettingsIndex = 1;
                         }
                         else
                         {
                             Player.ApplyItem(item);
                         }
+                        bloom.Settings = BloomSettings.PresetSettings[bloomSettingsIndex];
                         RefreshLeveledItems(item);
 
                     }

@@ -117,7 +117,7 @@ namespace AMG
                             // Title and Credits terrain always load the default model whatever the
                             // visual style; the other styles add "_2" (Midnight) or "_1" (Neo) to
                             // the asset name.
-                            if (AvatarMazeGame.CurrentVisualStyle == AvatarMazeGame.VisualStyle.Default ||
+                            if (AvatarMazeGame.CurrentVisualStyle == AvatarMazeGame.VisualStyle.Normal ||
                                 terrainName == "Title" || terrainName == "Credits")
                             {
                                 // Default

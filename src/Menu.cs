@@ -5,6 +5,11 @@ using Microsoft.Xna.Framework.Input;
 
 namespace AMG
 {
+    /// <summary>
+    /// The handler a menu entry runs when it is chosen.
+    /// </summary>
+    public delegate void MenuEvent();
+
     class Menu
     {
         #region Members

@@ -1,0 +1,26 @@
+// Stands in for EasyStorage's EasyStorageSettings and Language, part of the EasyStorage
+// library, which cannot be had. The library used the supported languages for the text of its
+// own prompts; this replacement shows no prompts, so there is no text to choose a language for.
+using System;
+
+namespace EasyStorage
+{
+    public enum Language
+    {
+        English,
+        French,
+        German,
+        Italian,
+        Japanese,
+        Spanish
+    }
+
+    public static class EasyStorageSettings
+    {
+        public static void SetSupportedLanguages(params Language[] languages)
+        {
+            if (languages == null || languages.Length == 0)
+                throw new ArgumentException("At least one language is needed.", "languages");
+        }
+    }
+}

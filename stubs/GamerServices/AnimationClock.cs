@@ -1,0 +1,38 @@
+// Part of the stand-in for Microsoft.Xna.Framework.GamerServices' avatar animations: the
+// position arithmetic shared by AvatarAnimation and CustomAvatarAnimationPlayer.
+using System;
+
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    internal static class AnimationClock
+    {
+        /// <summary>
+        /// The position after elapsed more time: past the end it wraps round when looping and
+        /// stops at the end otherwise.
+        /// </summary>
+        public static TimeSpan Advance(TimeSpan position, TimeSpan elapsed, TimeSpan length, bool loop)
+        {
+            if (elapsed < TimeSpan.Zero)
+                throw new ArgumentOutOfRangeException("elapsedAnimationTime");
+
+            position += elapsed;
+            if (position < length)
+                return position;
+
+            if (!loop)
+                return length;
+            if (length <= TimeSpan.Zero)
+                return TimeSpan.Zero;
+            return TimeSpan.FromTicks(position.Ticks % length.Ticks);
+        }
+
+        /// <summary>
+        /// Throws unless the position lies within the animation.
+        /// </summary>
+        public static void CheckPosition(TimeSpan position, TimeSpan length)
+        {
+            if (position < TimeSpan.Zero || position > length)
+                throw new ArgumentOutOfRangeException("value", "The position must lie between zero and the animation's length.");
+        }
+    }
+}

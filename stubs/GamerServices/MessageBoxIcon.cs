@@ -1,0 +1,12 @@
+// Stands in for Microsoft.Xna.Framework.GamerServices.MessageBoxIcon (the icon of a guide
+// message box), which MonoGame does not have.
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public enum MessageBoxIcon
+    {
+        None,
+        Error,
+        Warning,
+        Alert
+    }
+}
