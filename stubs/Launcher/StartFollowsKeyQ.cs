@@ -6,7 +6,7 @@ using AMG.Stubs;
 
 namespace AMG.Launcher
 {
-    class StartFollowsKeyQ : GameComponent
+    public class StartFollowsKeyQ : GameComponent
     {
         readonly VirtualGamePad m_Pad;
 

@@ -53,11 +53,19 @@ namespace AMG.Tests
             get { return Path.Combine(SaveDir, "Player1", Global.containerName, Global.fileName_options); }
         }
 
+        /// <summary>
+        /// Reads SDL's queued events into MonoGame's keyboard and gamepad state.
+        /// </summary>
+        public void Pump()
+        {
+            m_Pump.Invoke(m_Platform, null);
+        }
+
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
             {
-                m_Pump.Invoke(m_Platform, null);
+                Pump();
                 Call("Update", new GameTime(m_Total, Frame));
                 m_Total += Frame;
             }
@@ -98,10 +106,36 @@ namespace AMG.Tests
             Step();
         }
 
-        public void Stick(float x, float y)
+        /// <summary>
+        /// Holds the left stick (Y up is -Z in the world) for the given time, then lets go.
+        /// </summary>
+        public void Walk(float x, float y, float seconds)
         {
             Pad.SetAxis(VirtualGamePad.Axis.LeftStickX, x);
             Pad.SetAxis(VirtualGamePad.Axis.LeftStickY, y);
+            Seconds(seconds);
+            Pad.SetAxis(VirtualGamePad.Axis.LeftStickX, 0);
+            Pad.SetAxis(VirtualGamePad.Axis.LeftStickY, 0);
+            Step(2);
+        }
+
+        /// <summary>
+        /// Captures what the message-box stand-in prints while the action runs.
+        /// </summary>
+        public static string Printed(Action action)
+        {
+            TextWriter original = System.Console.Out;
+            StringWriter output = new StringWriter();
+            System.Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(original);
+            }
+            return output.ToString();
         }
 
         #region Keyboard through SDL's event queue
@@ -156,6 +190,9 @@ namespace AMG.Tests
             for (int i = 0; i < 2 && !Get<bool>("m_AwaitingStorageDevice"); i++)
                 Press(Buttons.Start);
             Until(() => !Game.AwaitingStartPress && Game.m_MenuState == AvatarMazeGame.MenuState.Title);
+            // The controller reads its edges only while input is taken; one frame lets it see the
+            // buttons as they are now.
+            Step();
         }
 
         /// <summary>
@@ -185,6 +222,33 @@ namespace AMG.Tests
         {
             Game.RequestLevelLoad(level);
             UntilPlayable(level);
+        }
+
+        public void OpenPause(int entry)
+        {
+            Press(Buttons.Start);
+            Assert.Equal(AvatarMazeGame.MenuState.Pause, Game.m_MenuState);
+            Menu(AvatarMazeGame.MenuState.Pause).m_CurActive = entry;
+            Press(Buttons.A);
+        }
+
+        /// <summary>
+        /// Walks into the shop at its counter with the given coins and waits on the given item.
+        /// </summary>
+        public void EnterShop(int coins, int item)
+        {
+            Game.Player.Coins = coins;
+            Teleport(Get<Vector3>("m_ShopPos") + Get<Vector3>("m_ShopOffset"));
+            Step();
+            Press(Buttons.A);
+            Assert.Equal(AvatarMazeGame.MenuState.Store, Game.m_MenuState);
+            Set("m_CurItem", item);
+        }
+
+        public string[] SaveLines()
+        {
+            Global.SaveDevice.FileExists(Global.containerName, Global.fileName_options);
+            return File.ReadAllLines(SaveFile);
         }
 
         public void Teleport(Vector3 position)

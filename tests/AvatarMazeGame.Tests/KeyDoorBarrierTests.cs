@@ -1,0 +1,84 @@
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace AMG.Tests
+{
+    public class KeyDoorBarrierTests
+    {
+        // Level03's blue door stands across the corridor from (0, -280) to (0, -420).
+        static readonly Vector3 BeforeTheDoor = new Vector3(0, 0, -280);
+
+        [Fact]
+        public void TheMatchingKeyOpensItsDoor()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.NewGame();
+                driver.LoadLevel("Level03");
+                DoorKey key = driver.Find<DoorKey>();
+                Door door = driver.Find<Door>();
+
+                driver.Teleport(key.Position);
+                driver.Step(2);
+                Assert.Same(key, driver.Game.Player.HeldItem);
+                // A carried key is drawn at the avatar's hand.
+                Assert.Equal(driver.Game.Player.HandMatrix, key.Matrix);
+
+                driver.Teleport(BeforeTheDoor);
+                driver.Walk(0, 1, 1);
+
+                Assert.False(door.IsAlive);
+                Assert.False(key.IsAlive);
+                Assert.Null(driver.Game.Player.HeldItem);
+                Assert.True(driver.Game.Player.Position.Z < -380);
+            }
+        }
+
+        [Fact]
+        public void AWrongKeyOrNoneBounces()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.NewGame();
+                driver.LoadLevel("Level03");
+                Door door = driver.Find<Door>();
+
+                driver.Teleport(BeforeTheDoor);
+                driver.Walk(0, 1, 1);
+                Assert.True(door.IsAlive);
+                Assert.True(driver.Game.Player.Position.Z > -330);
+
+                driver.Game.Player.HeldItem = new MazeObject(driver.Game, "red", Vector3.Zero, null, null);
+                driver.Teleport(BeforeTheDoor);
+                driver.Walk(0, 1, 1);
+                Assert.True(door.IsAlive);
+                Assert.True(driver.Game.Player.Position.Z > -330);
+            }
+        }
+
+        [Fact]
+        public void ABarrierBouncesWithoutItsPendantAndBreaksWithIt()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                // The hub's yellow barrier closes the alcove of portal 18 at Z 460; the trial is
+                // lifted so the back hall is open.
+                Microsoft.Xna.Framework.GamerServices.Guide.SetTrialModeForTests(false);
+                driver.NewGame();
+                Lava barrier = driver.Find<Lava>(l => l.Tag == "yellow");
+                Vector3 before = new Vector3(barrier.Position.X, 0, 320);
+
+                driver.Teleport(before);
+                driver.Walk(0, -1, 1);
+                Assert.True(barrier.IsAlive);
+                Assert.True(driver.Game.Player.Position.Z < 391);
+
+                driver.Game.Player.ApplyItem(driver.Game.ShopItems[6]);
+                driver.Teleport(before);
+                driver.Walk(0, -1, 1);
+                Assert.False(barrier.IsAlive);
+                Assert.True(driver.Game.Player.Position.Z > 400);
+            }
+        }
+    }
+}

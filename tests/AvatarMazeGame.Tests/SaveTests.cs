@@ -1,0 +1,96 @@
+using System.IO;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace AMG.Tests
+{
+    public class SaveTests
+    {
+        [Fact]
+        public void ASavedGameComesBackWithContinue()
+        {
+            string saveDir;
+            using (GameDriver driver = new GameDriver())
+            {
+                saveDir = driver.SaveDir;
+                driver.NewGame();
+                driver.Game.ClearStar(7);
+                driver.Call("SetLevelCleared", "Level03");
+                driver.Set("m_MusicVolume", 0.3f);
+                driver.EnterShop(450, 0);
+                driver.Press(Buttons.A);
+                driver.Press(Buttons.B);
+                driver.OpenPause(2);
+                driver.Until(() => driver.Game.AwaitingStartPress);
+                driver.ToTitleMenu();
+                driver.Menu(AvatarMazeGame.MenuState.Title).m_CurActive = 2;
+                driver.Press(Buttons.A);
+            }
+
+            using (GameDriver driver = new GameDriver(saveDir))
+            {
+                driver.ToTitleMenu();
+                Menu menu = driver.Menu(AvatarMazeGame.MenuState.Title);
+                Assert.True(menu.m_Entries[1].Enabled);
+                Assert.Equal(1, menu.m_CurActive);
+
+                driver.ChooseFromTitle(1);
+
+                Assert.Equal(250, driver.Game.Player.Coins);
+                Assert.True(driver.Game.Player.UnlockedItem("Yellow Suit"));
+                Assert.True(driver.Game.StarsCleared[7]);
+                Assert.True(driver.Game.IsLevelCleared("Level03"));
+                Assert.Equal(0.3f, driver.Get<float>("m_MusicVolume"));
+            }
+        }
+
+        [Fact]
+        public void ACutShortSaveShowsTheErrorAndDisablesContinue()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(driver.SaveFile));
+                File.WriteAllLines(driver.SaveFile, new[] { "120", "|Level01|", "False|" });
+
+                string printed = GameDriver.Printed(() => driver.ToTitleMenu());
+
+                Assert.Contains("Save Data Error", printed);
+                Assert.False(driver.Menu(AvatarMazeGame.MenuState.Title).m_Entries[1].Enabled);
+                // The lines read before the cut keep their values.
+                Assert.Equal(120, driver.Game.Player.Coins);
+            }
+        }
+    }
+
+    public class StyleTests
+    {
+        [Fact]
+        public void AStyleChosenInTheShopIsKeptAfterSavingAndLoading()
+        {
+            string saveDir;
+            using (GameDriver driver = new GameDriver())
+            {
+                saveDir = driver.SaveDir;
+                driver.NewGame();
+                driver.Set("m_StyleUnlocked_Neo", true);
+                driver.EnterShop(0, 13);
+                driver.Press(Buttons.A);
+                Assert.Equal(AvatarMazeGame.VisualStyle.Neo, AvatarMazeGame.CurrentVisualStyle);
+                driver.Press(Buttons.B);
+            }
+
+            using (GameDriver driver = new GameDriver(saveDir))
+            {
+                driver.ToTitleMenu();
+                driver.ChooseFromTitle(1);
+                driver.LoadLevel("Level01");
+
+                Assert.Equal(AvatarMazeGame.VisualStyle.Neo, AvatarMazeGame.CurrentVisualStyle);
+                Assert.Same(driver.Game.CurrentLevel.Content.Load<Microsoft.Xna.Framework.Graphics.Model>("TerrainMaps/Level01_1"),
+                    driver.Game.CurrentLevel.Terrain);
+                Assert.Same(BloomPostprocess.BloomSettings.PresetSettings[2],
+                    driver.Get<BloomPostprocess.BloomComponent>("bloom").Settings);
+            }
+        }
+    }
+}
