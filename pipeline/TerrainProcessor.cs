@@ -41,10 +41,13 @@ namespace AMG.Pipeline
             MeshContent mesh = new MeshContent();
             mesh.Name = "terrain";
             GeometryContent geometry = new GeometryContent();
-            geometry.Material = new BasicMaterialContent();
+            // The game draws the terrain untextured in full ambient light, so the walls are told
+            // apart from the floor by their vertex colour.
+            geometry.Material = new BasicMaterialContent { VertexColorEnabled = true };
             mesh.Geometry.Add(geometry);
 
             Vector2[] texCoords = new Vector2[width * height];
+            Color[] colors = new Color[width * height];
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
@@ -55,9 +58,11 @@ namespace AMG.Pipeline
                         y * TerrainCellSize - (height - 1) * TerrainCellSize / 2));
                     geometry.Vertices.Add(y * width + x);
                     texCoords[y * width + x] = new Vector2((float)x / (width - 1), (float)y / (height - 1));
+                    colors[y * width + x] = Color.Lerp(Color.LightGray, Color.DimGray, heights[x, y] / TerrainScale);
                 }
             }
             geometry.Vertices.Channels.Add(VertexChannelNames.TextureCoordinate(0), texCoords);
+            geometry.Vertices.Channels.Add(VertexChannelNames.Color(0), colors);
 
             // Two clockwise triangles per cell, seen from above.
             for (int y = 0; y < height - 1; y++)

@@ -16,6 +16,7 @@ namespace AMG.Tests
             {
                 driver.NewGame();
                 driver.LoadLevel("Level20");
+                driver.Draw();
                 Hammer hammer = driver.Find<Hammer>();
                 driver.Teleport(hammer.Position);
                 driver.Step(2);
@@ -26,9 +27,12 @@ namespace AMG.Tests
                 driver.Walk(0, 1, 1);
                 driver.Until(() => driver.Game.m_IsEndingSequence);
                 driver.Until(() => driver.Game.IsCredits, 30);
+                driver.Seconds(3);
+                driver.Draw();
 
                 driver.Until(() => driver.Game.IsNotifying, 60);
                 driver.Seconds(0.5f);
+                driver.Draw();
                 driver.Press(Buttons.A);
                 driver.Until(() => driver.Game.AwaitingStartPress);
                 Assert.True(driver.Get<bool>("m_StyleUnlocked_Neo"));

@@ -50,6 +50,7 @@ namespace AMG.Tests
                 driver.NewGame();
                 driver.EnterShop(42, 0);
                 driver.Press(Buttons.B);
+                driver.SaveLines();
                 driver.OpenPause(2);
                 driver.Until(() => driver.Game.AwaitingStartPress);
                 driver.ToTitleMenu();
@@ -120,6 +121,7 @@ namespace AMG.Tests
                 Assert.Equal(AvatarMazeGame.MenuState.ExitConfirm, driver.Game.m_MenuState);
                 // The cursor starts on Cancel, which goes back to the pause menu.
                 Assert.Equal(1, driver.Menu(AvatarMazeGame.MenuState.ExitConfirm).m_CurActive);
+                driver.Draw();
                 driver.Press(Buttons.A);
                 Assert.Equal(AvatarMazeGame.MenuState.Pause, driver.Game.m_MenuState);
 

@@ -38,6 +38,7 @@ namespace AMG.Tests
                 Assert.Equal("Title", driver.Game.CurrentLevel.Name);
                 Assert.Equal(3, driver.Game.m_StarInfoNumPossible);
                 Assert.Equal(1, driver.Game.m_StarInfoNumFound);
+                driver.Draw();
 
                 driver.Press(Buttons.A);
                 driver.UntilPlayable("Level01");

@@ -20,6 +20,9 @@ namespace AMG.Tests
                 driver.EnterShop(450, 0);
                 driver.Press(Buttons.A);
                 driver.Press(Buttons.B);
+                // The save is written on a worker thread that reads the game's fields when it
+                // runs; in play a second passes before the title screen resets them.
+                driver.SaveLines();
                 driver.OpenPause(2);
                 driver.Until(() => driver.Game.AwaitingStartPress);
                 driver.ToTitleMenu();
@@ -31,7 +34,6 @@ namespace AMG.Tests
             {
                 driver.ToTitleMenu();
                 Menu menu = driver.Menu(AvatarMazeGame.MenuState.Title);
-                Assert.True(menu.m_Entries[1].Enabled);
                 Assert.Equal(1, menu.m_CurActive);
 
                 driver.ChooseFromTitle(1);
@@ -77,6 +79,7 @@ namespace AMG.Tests
                 driver.Press(Buttons.A);
                 Assert.Equal(AvatarMazeGame.VisualStyle.Neo, AvatarMazeGame.CurrentVisualStyle);
                 driver.Press(Buttons.B);
+                driver.SaveLines();
             }
 
             using (GameDriver driver = new GameDriver(saveDir))

@@ -12,6 +12,7 @@ namespace AMG.Tests
             {
                 driver.NewGame();
                 driver.EnterShop(100, 0);
+                driver.Draw();
 
                 driver.Press(Buttons.A);
                 Assert.False(driver.Game.Player.UnlockedItem("Yellow Suit"));
