@@ -4,19 +4,13 @@ using Microsoft.Xna.Framework.Graphics;
 namespace AMG
 {
     /// <summary>
-    /// Scenery scaled on the ground like Deco. It is never picked up.
+    /// Scenery scaled on the ground like Deco, and like it never picked up.
     /// </summary>
-    class Water : MazeObject
+    class Water : Deco
     {
         public Water(AvatarMazeGame game, Vector3 position, Model model, Texture2D texture, float scaleX, float scaleZ)
-            : base(game, "Water", position, model, texture)
+            : base(game, position, model, texture, scaleX, scaleZ)
         {
-            Scale = new Vector2(scaleX, scaleZ);
-        }
-
-        public override void Update(GameTime gameTime)
-        {
-
         }
     }
 }

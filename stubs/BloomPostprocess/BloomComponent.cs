@@ -23,8 +23,6 @@ namespace BloomPostprocess
             get { return m_Settings; }
             set
             {
-                if (value == null)
-                    throw new ArgumentNullException("value");
                 m_Settings = value;
             }
         }

@@ -15,7 +15,6 @@ namespace CustomAvatarAnimation
     {
         const int BoneCount = 71;
 
-        readonly string m_Name;
         readonly TimeSpan m_Length;
         // Both in time order; keyframes at the same time keep their given order.
         readonly Keyframe[] m_Keyframes;
@@ -33,27 +32,6 @@ namespace CustomAvatarAnimation
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, IList<Keyframe> keyframes,
             IList<ExpressionKeyframe> expressionKeyframes)
         {
-            if (keyframes == null)
-                throw new ArgumentNullException("keyframes");
-            if (expressionKeyframes == null)
-                throw new ArgumentNullException("expressionKeyframes");
-            if (length < TimeSpan.Zero)
-                throw new ArgumentOutOfRangeException("length");
-
-            foreach (Keyframe keyframe in keyframes)
-            {
-                if (keyframe == null)
-                    throw new ArgumentException("A keyframe is null.", "keyframes");
-                if (keyframe.Bone < 0 || keyframe.Bone >= BoneCount)
-                    throw new ArgumentOutOfRangeException("keyframes", "A keyframe names bone " + keyframe.Bone + "; an avatar has bones 0 to 70.");
-            }
-            foreach (ExpressionKeyframe keyframe in expressionKeyframes)
-            {
-                if (keyframe == null)
-                    throw new ArgumentException("An expression keyframe is null.", "expressionKeyframes");
-            }
-
-            m_Name = name;
             m_Length = length;
             m_Keyframes = SortByTime(keyframes, delegate(Keyframe k) { return k.Time; });
             m_ExpressionKeyframes = SortByTime(expressionKeyframes, delegate(ExpressionKeyframe k) { return k.Time; });
@@ -61,11 +39,6 @@ namespace CustomAvatarAnimation
 
             Rewind();
             ApplyKeyframes();
-        }
-
-        public string Name
-        {
-            get { return m_Name; }
         }
 
         public ReadOnlyCollection<Matrix> BoneTransforms

@@ -19,8 +19,6 @@ namespace EasyStorage
     {
         public static void SetSupportedLanguages(params Language[] languages)
         {
-            if (languages == null || languages.Length == 0)
-                throw new ArgumentException("At least one language is needed.", "languages");
         }
     }
 }

@@ -102,9 +102,6 @@ namespace EasyStorage
 
         public void Load(string containerName, string fileName, Action<Stream> loadAction)
         {
-            if (loadAction == null)
-                throw new ArgumentNullException("loadAction");
-
             string path = GetFilePath(containerName, fileName);
             SaveWriter.WaitForSaves(path);
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -115,9 +112,6 @@ namespace EasyStorage
 
         public void SaveAsync(string containerName, string fileName, Action<Stream> saveAction)
         {
-            if (saveAction == null)
-                throw new ArgumentNullException("saveAction");
-
             SaveWriter.Enqueue(GetFilePath(containerName, fileName), saveAction);
         }
 
@@ -141,21 +135,7 @@ namespace EasyStorage
         {
             if (!IsReady)
                 throw new InvalidOperationException("No storage device has been chosen yet.");
-
-            CheckName(containerName, "containerName");
-            CheckName(fileName, "fileName");
             return Path.Combine(m_DeviceFolder, containerName, fileName);
-        }
-
-        // A container or file name is one plain folder or file name: no path in it.
-        static void CheckName(string name, string parameterName)
-        {
-            if (string.IsNullOrEmpty(name) || name == "." || name == ".." ||
-                name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 ||
-                name.IndexOf('/') >= 0 || name.IndexOf('\\') >= 0)
-            {
-                throw new ArgumentException("\"" + name + "\" is not a plain name.", parameterName);
-            }
         }
     }
 

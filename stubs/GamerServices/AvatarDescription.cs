@@ -36,9 +36,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static IAsyncResult BeginGetFromGamer(Gamer gamer, AsyncCallback callback, object state)
         {
-            if (gamer == null)
-                throw new ArgumentNullException("gamer");
-
             CompletedAsyncResult result = new CompletedAsyncResult(state, new AvatarDescription(Color.Orange));
             if (callback != null)
                 callback(result);
@@ -47,11 +44,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static AvatarDescription EndGetFromGamer(IAsyncResult result)
         {
-            CompletedAsyncResult completed = result as CompletedAsyncResult;
-            if (completed == null || !(completed.Value is AvatarDescription))
-                throw new ArgumentException("The result was not made by BeginGetFromGamer.", "result");
-
-            return (AvatarDescription)completed.Value;
+            return (AvatarDescription)((CompletedAsyncResult)result).Value;
         }
 
         public static AvatarDescription CreateRandom()

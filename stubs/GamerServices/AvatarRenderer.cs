@@ -25,13 +25,9 @@ namespace Microsoft.Xna.Framework.GamerServices
         BasicEffect m_Effect;
         VertexPositionColor[] m_Vertices;
         short[] m_Indices;
-        bool m_IsDisposed;
 
         public AvatarRenderer(AvatarDescription avatarDescription)
         {
-            if (avatarDescription == null)
-                throw new ArgumentNullException("avatarDescription");
-
             m_Description = avatarDescription;
             World = Matrix.Identity;
             View = Matrix.Identity;
@@ -72,11 +68,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public void Draw(IAvatarAnimation animation)
         {
-            if (m_IsDisposed)
-                throw new ObjectDisposedException("AvatarRenderer");
-            if (animation == null)
-                throw new ArgumentNullException("animation");
-
             Game game = GamerServicesComponent.CurrentGame;
             IGraphicsDeviceService graphics = game != null ?
                 (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService)) : null;
@@ -105,15 +96,11 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public void Dispose()
         {
-            if (m_IsDisposed)
-                return;
-
             if (m_Effect != null)
             {
                 m_Effect.Dispose();
                 m_Effect = null;
             }
-            m_IsDisposed = true;
         }
 
         // A box standing on the origin, each face a shade of the description's colour so the
