@@ -61,23 +61,23 @@ namespace AMG.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                // The hub's yellow barrier closes the alcove of portal 18 at Z 460; the trial is
-                // lifted so the back hall is open.
-                Microsoft.Xna.Framework.GamerServices.Guide.SetTrialModeForTests(false);
+                // Level04's purple barrier closes the branch to a star, entered from (280, 140)
+                // going north; its box reaches Z 69.
                 driver.NewGame();
-                Lava barrier = driver.Find<Lava>(l => l.Tag == "yellow");
-                Vector3 before = new Vector3(barrier.Position.X, 0, 320);
+                driver.LoadLevel("Level04");
+                Lava barrier = driver.Find<Lava>();
+                Vector3 before = new Vector3(280, 0, 140);
 
                 driver.Teleport(before);
-                driver.Walk(0, -1, 1);
+                driver.Walk(0, 1, 1);
                 Assert.True(barrier.IsAlive);
-                Assert.True(driver.Game.Player.Position.Z < 391);
+                Assert.True(driver.Game.Player.Position.Z > 69);
 
-                driver.Game.Player.ApplyItem(driver.Game.ShopItems[6]);
+                driver.Game.Player.ApplyItem(driver.Game.ShopItems[11]);
                 driver.Teleport(before);
-                driver.Walk(0, -1, 1);
+                driver.Walk(0, 1, 1);
                 Assert.False(barrier.IsAlive);
-                Assert.True(driver.Game.Player.Position.Z > 400);
+                Assert.True(driver.Game.Player.Position.Z < 60);
             }
         }
     }
