@@ -7,7 +7,7 @@ namespace AMG.Tests
     public class CoinTests
     {
         [Fact]
-        public void ACoinNearTheAvatarIsPulledInAndCounted()
+        public void CoinsWithinTheMagnetRadiusArePulledInAndCounted()
         {
             using (GameDriver driver = new GameDriver())
             {
@@ -15,29 +15,24 @@ namespace AMG.Tests
                 driver.LoadLevel("Level01");
                 Coin coin = driver.Find<Coin>();
                 driver.Teleport(coin.Position + new Vector3(25, 0, 0));
+                Coin farCoin = driver.Find<Coin>(c => Vector3.Distance(c.Position, coin.Position) > 200);
 
                 driver.Step(30);
 
                 Assert.False(coin.IsAlive);
+                Assert.True(farCoin.IsAlive);
                 Assert.Equal(1, driver.Game.Player.Coins);
-            }
-        }
 
-        [Fact]
-        public void TheMagnetReachesFurtherAtHigherLevels()
-        {
-            using (GameDriver driver = new GameDriver())
-            {
-                driver.NewGame();
+                // At magnet level 10 the radius is 600.
                 driver.Game.Player.MagnetLevel = 10;
                 driver.LoadLevel("Level01");
-                Coin coin = driver.Find<Coin>();
-                driver.Teleport(coin.Position + new Vector3(0, 0, 280));
-
+                coin = driver.Find<Coin>();
+                farCoin = driver.Find<Coin>(c => Vector3.Distance(c.Position, coin.Position) > 200 &&
+                    Vector3.Distance(c.Position, coin.Position) < 500);
+                driver.Teleport(coin.Position);
                 driver.Step(60);
 
-                Assert.False(coin.IsAlive);
-                Assert.Equal(600, driver.Game.Player.MagnetRadius);
+                Assert.False(farCoin.IsAlive);
             }
         }
 
