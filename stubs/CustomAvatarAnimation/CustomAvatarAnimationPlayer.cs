@@ -51,7 +51,6 @@ namespace CustomAvatarAnimation
             get { return m_CurrentPosition; }
             set
             {
-                AnimationClock.CheckPosition(value, m_Length);
                 MoveTo(value);
             }
         }

@@ -12,9 +12,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static TimeSpan Advance(TimeSpan position, TimeSpan elapsed, TimeSpan length, bool loop)
         {
-            if (elapsed < TimeSpan.Zero)
-                throw new ArgumentOutOfRangeException("elapsedAnimationTime");
-
             position += elapsed;
             if (position < length)
                 return position;
@@ -24,15 +21,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (length <= TimeSpan.Zero)
                 return TimeSpan.Zero;
             return TimeSpan.FromTicks(position.Ticks % length.Ticks);
-        }
-
-        /// <summary>
-        /// Throws unless the position lies within the animation.
-        /// </summary>
-        public static void CheckPosition(TimeSpan position, TimeSpan length)
-        {
-            if (position < TimeSpan.Zero || position > length)
-                throw new ArgumentOutOfRangeException("value", "The position must lie between zero and the animation's length.");
         }
     }
 }

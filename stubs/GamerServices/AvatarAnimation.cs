@@ -49,7 +49,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return m_CurrentPosition; }
             set
             {
-                AnimationClock.CheckPosition(value, m_Length);
                 m_CurrentPosition = value;
             }
         }
