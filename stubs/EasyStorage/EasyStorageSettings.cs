@@ -7,12 +7,7 @@ namespace EasyStorage
 {
     public enum Language
     {
-        English,
-        French,
-        German,
-        Italian,
-        Japanese,
-        Spanish
+        English
     }
 
     public static class EasyStorageSettings

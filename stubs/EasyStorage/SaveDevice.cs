@@ -133,8 +133,6 @@ namespace EasyStorage
 
         string GetFilePath(string containerName, string fileName)
         {
-            if (!IsReady)
-                throw new InvalidOperationException("No storage device has been chosen yet.");
             return Path.Combine(m_DeviceFolder, containerName, fileName);
         }
     }

@@ -10,8 +10,6 @@ namespace EasyStorage
         /// <summary>Give up: no device is chosen. This is the answer when the owner gives none.</summary>
         Nothing,
         /// <summary>Try choosing again on the next Update (there is no selector to show).</summary>
-        Prompt,
-        /// <summary>The same as Prompt here: try choosing again on the next Update.</summary>
         Force
     }
 

@@ -1,8 +1,7 @@
 // Part of the EasyStorage replacement (see SaveDevice): the worker thread that writes saves.
-// Saves are written one at a time in the order asked for, each to a temporary file in the same
-// folder that then replaces the real one in a single rename, so a reader sees the old file or
-// the new one and never part of one. The thread is a foreground thread that ends when nothing
-// is left to write, so a save asked for just before the game exits is still finished.
+// Saves are written one at a time in the order asked for, straight to the save file. The thread
+// is a foreground thread that ends when nothing is left to write, so a save asked for just
+// before the game exits is still finished.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,36 +86,19 @@ namespace EasyStorage
 
         static void Write(Job job)
         {
-            string folder = Path.GetDirectoryName(job.Path);
-            string temporary = Path.Combine(folder, "." + Path.GetFileName(job.Path) + "." + Guid.NewGuid().ToString("N") + ".tmp");
             try
             {
-                Directory.CreateDirectory(folder);
+                Directory.CreateDirectory(Path.GetDirectoryName(job.Path));
 
                 // The save action usually closes the stream itself; closing twice is harmless.
-                using (FileStream stream = new FileStream(temporary, FileMode.CreateNew, FileAccess.Write, FileShare.None))
+                using (FileStream stream = new FileStream(job.Path, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     job.SaveAction(stream);
                 }
-
-                // Put the bytes on the disk before the rename makes them the save.
-                using (FileStream stream = new FileStream(temporary, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                {
-                    stream.Flush(true);
-                }
-
-                File.Move(temporary, job.Path, true);
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("[EasyStorage] Saving " + job.Path + " failed, the old file is kept: " + e.Message);
-                try
-                {
-                    File.Delete(temporary);
-                }
-                catch (Exception)
-                {
-                }
+                Console.Error.WriteLine("[EasyStorage] Saving " + job.Path + " failed: " + e.Message);
             }
         }
     }

@@ -18,8 +18,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
             if (!loop)
                 return length;
-            if (length <= TimeSpan.Zero)
-                return TimeSpan.Zero;
             return TimeSpan.FromTicks(position.Ticks % length.Ticks);
         }
     }

@@ -49,10 +49,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static AvatarDescription CreateRandom()
         {
-            lock (m_Random)
-            {
-                return new AvatarDescription(new Color(m_Random.Next(64, 256), m_Random.Next(64, 256), m_Random.Next(64, 256)));
-            }
+            return new AvatarDescription(new Color(m_Random.Next(64, 256), m_Random.Next(64, 256), m_Random.Next(64, 256)));
         }
     }
 }

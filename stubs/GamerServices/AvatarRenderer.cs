@@ -11,9 +11,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public enum AvatarRendererState
     {
-        Loading,
-        Ready,
-        Unavailable
+        Ready
     }
 
     public class AvatarRenderer : IDisposable

@@ -91,7 +91,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         // Indexed by PlayerIndex; null where no one is signed in.
         readonly SignedInGamer[] m_Gamers = new SignedInGamer[4];
-        readonly object m_Lock = new object();
 
         internal SignedInGamerCollection()
         {
@@ -102,53 +101,35 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public SignedInGamer this[PlayerIndex index]
         {
-            get
-            {
-                lock (m_Lock)
-                {
-                    return m_Gamers[(int)index];
-                }
-            }
+            get { return m_Gamers[(int)index]; }
         }
 
         internal bool Add(SignedInGamer gamer)
         {
-            lock (m_Lock)
-            {
-                if (m_Gamers[(int)gamer.PlayerIndex] != null)
-                    return false;
+            if (m_Gamers[(int)gamer.PlayerIndex] != null)
+                return false;
 
-                m_Gamers[(int)gamer.PlayerIndex] = gamer;
-                return true;
-            }
+            m_Gamers[(int)gamer.PlayerIndex] = gamer;
+            return true;
         }
 
         internal SignedInGamer Remove(PlayerIndex index)
         {
-            lock (m_Lock)
-            {
-                SignedInGamer gamer = m_Gamers[(int)index];
-                m_Gamers[(int)index] = null;
-                return gamer;
-            }
+            SignedInGamer gamer = m_Gamers[(int)index];
+            m_Gamers[(int)index] = null;
+            return gamer;
         }
 
         /// <summary>
-        /// Enumerates a copy taken now, in PlayerIndex order, so a sign-out during the loop does
-        /// not break it.
+        /// Enumerates the signed-in profiles in PlayerIndex order.
         /// </summary>
         public IEnumerator<SignedInGamer> GetEnumerator()
         {
-            List<SignedInGamer> gamers = new List<SignedInGamer>();
-            lock (m_Lock)
+            foreach (SignedInGamer gamer in m_Gamers)
             {
-                foreach (SignedInGamer gamer in m_Gamers)
-                {
-                    if (gamer != null)
-                        gamers.Add(gamer);
-                }
+                if (gamer != null)
+                    yield return gamer;
             }
-            return gamers.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

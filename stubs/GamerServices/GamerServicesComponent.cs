@@ -21,10 +21,5 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             get { return m_Game; }
         }
-
-        public override void Update(GameTime gameTime)
-        {
-            base.Update(gameTime);
-        }
     }
 }

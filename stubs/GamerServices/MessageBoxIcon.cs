@@ -4,9 +4,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public enum MessageBoxIcon
     {
-        None,
         Error,
-        Warning,
         Alert
     }
 }

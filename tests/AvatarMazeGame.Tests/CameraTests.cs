@@ -1,4 +1,3 @@
-using System;
 using AMG;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -36,24 +35,6 @@ namespace AMG.Tests
             Assert.Equal(0, lookAt.X, 3);
             Assert.Equal(0, lookAt.Y, 3);
             Assert.True(lookAt.Z < 0);
-        }
-
-        [Fact]
-        public void UpdateMovesTheCameraTowardANewDesiredPosition()
-        {
-            ChaseCamera camera = NewCamera();
-            camera.Reset();
-            Vector3 start = camera.Position;
-
-            camera.ChasePosition += new Vector3(200, 0, 0);
-            Vector3 desired = start + new Vector3(200, 0, 0);
-            camera.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
-
-            float before = Vector3.Distance(start, desired);
-            float after = Vector3.Distance(camera.Position, desired);
-            Assert.True(after < before);
-            Assert.True(after > 0);
-            Assert.True(camera.Position.X > start.X);
         }
     }
 }

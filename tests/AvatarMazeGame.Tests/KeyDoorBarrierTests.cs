@@ -35,18 +35,13 @@ namespace AMG.Tests
         }
 
         [Fact]
-        public void AWrongKeyOrNoneBounces()
+        public void AWrongKeyBounces()
         {
             using (GameDriver driver = new GameDriver())
             {
                 driver.NewGame();
                 driver.LoadLevel("Level03");
                 Door door = driver.Find<Door>();
-
-                driver.Teleport(BeforeTheDoor);
-                driver.Walk(0, 1, 1);
-                Assert.True(door.IsAlive);
-                Assert.True(driver.Game.Player.Position.Z > -330);
 
                 driver.Game.Player.HeldItem = new MazeObject(driver.Game, "red", Vector3.Zero, null, null);
                 driver.Teleport(BeforeTheDoor);

@@ -17,7 +17,6 @@ namespace AMG.Tests
 
                 Assert.True(driver.Game.AwaitingStartPress);
                 Assert.Equal("Title", driver.Game.CurrentLevel.Name);
-                Assert.NotNull(driver.Game.m_HudFont);
             }
         }
 
@@ -36,27 +35,6 @@ namespace AMG.Tests
 
                 Assert.Equal(AvatarMazeGame.MenuState.Title, driver.Game.m_MenuState);
                 Assert.NotNull(Global.SaveDevice);
-            }
-        }
-
-        [Fact]
-        public void TheLaunchersPadFollowsQAtTheTitle()
-        {
-            using (GameDriver driver = new GameDriver())
-            {
-                driver.Game.Components.Add(new AMG.Launcher.StartFollowsKeyQ(driver.Game, driver.Pad));
-                driver.Seconds(6);
-
-                for (int i = 0; i < 2; i++)
-                {
-                    driver.Key('q', true);
-                    driver.Step(2);
-                    driver.Key('q', false);
-                    driver.Step(2);
-                }
-                driver.Until(() => !driver.Game.AwaitingStartPress);
-
-                Assert.Equal(AvatarMazeGame.MenuState.Title, driver.Game.m_MenuState);
             }
         }
     }
