@@ -480,7 +480,8 @@ namespace AMG
 
         void FadeMusic(float target, float fadeTime)
         {
-            m_FadeVolFrom = MediaPlayer.Volume;
+            // MediaPlayer.Volume already holds the 0.8 scale that UpdateMusic applies.
+            m_FadeVolFrom = MediaPlayer.Volume / 0.8f;
             m_FadeVolTo = target;
             // The fadeTime argument is not used here: every fade uses m_TotalMusicFadeTime, so
             // UpdateMusic's ratio always matches.
@@ -517,7 +518,7 @@ namespace AMG
             if (m_CurMusicFadeTime > 0)
             {
                 m_CurMusicFadeTime -= totalSecs; 
-                float t = 1 - m_CurMusicFadeTime / m_TotalMusicFadeTime;
+                float t = MathHelper.Clamp(1 - m_CurMusicFadeTime / m_TotalMusicFadeTime, 0, 1);
                 // Every volume the game sets is scaled by 0.8, so a user setting of 1.0 plays at
                 // 80%.
                 MediaPlayer.Volume = 0.8f * MathHelper.Lerp(m_FadeVolFrom, m_FadeVolTo, t);
@@ -1153,6 +1154,8 @@ namespace AMG
             }
             catch
             {
+                // A save that cannot be read or parsed is reported as corrupt, like a cut-short one.
+                CheckSavedValueIsValid(null);
             }
         }
 
@@ -2774,6 +2777,8 @@ namespace AMG
         /// </summary>
         void ActuallyBeginGame()
         {
+            // The camera glides from the title spot and zoom to the avatar and its saved zoom.
+            m_CurCamTransTime = m_CamTransTime;
             ActuallyLoadLevel();
             CloseMenu();
 
@@ -2862,6 +2867,11 @@ namespace AMG
             else
             {
                 device = new SharedSaveDevice();
+            }
+            // The device asked for before, if any, is replaced rather than left running beside it.
+            for (int i = this.Components.Count - 1; i >= 0; --i)
+            {
+                if (this.Components[i] is SaveDevice) { this.Components.RemoveAt(i); }
             }
             this.Components.Add(device);
 

@@ -14,6 +14,7 @@ namespace AMG
 		private static float m_CoinDuckTime = 0;
 		private static float m_CoinSoundDelayTime = 0;
 		private static bool m_PlayLeft = false;
+		private static System.TimeSpan m_SoundDelayUpdatedAt;
 
 		private float m_RadsPerSecond = 2.0f;
 		private float m_SuckSpeed = 16f;
@@ -77,8 +78,10 @@ namespace AMG
 				}
 			}
 
-			if (m_CoinSoundDelayTime > 0)
+			// The shared delay drops once per frame, however many coins are updated in it.
+			if (m_CoinSoundDelayTime > 0 && gameTime.TotalGameTime != m_SoundDelayUpdatedAt)
 			{
+				m_SoundDelayUpdatedAt = gameTime.TotalGameTime;
 				float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
 				m_CoinSoundDelayTime -= elapsedSeconds;				
 			}

@@ -99,7 +99,7 @@ namespace AMG
                     m_Game.m_MenuSelectionChanged.Play();
 
                 // Confirm and cancel
-                if (AvatarMazeGame.m_Controller.A.IsDown())
+                if (AvatarMazeGame.m_Controller.A.IsDown() && m_Entries[m_CurActive].Enabled)
                     m_Entries[m_CurActive].Event.Invoke();
 
                 // Cancel from the Title menu goes back to waiting for Start and drops the chosen

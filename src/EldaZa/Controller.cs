@@ -42,7 +42,7 @@ namespace EldaZa
 
                 // SetVal can run several times in one Update because keyboard keys override the
                 // pad. The "previous" direction may then be this frame's pad value.
-                _normPrevDir = Vector2.Normalize(m_vVal);
+                _normPrevDir = HasValue ? Vector2.Normalize(m_vVal) : Vector2.Zero;
                 m_vVal = InVal;
             }
 
@@ -99,6 +99,7 @@ namespace EldaZa
         /// which may be a different pad.
         /// </summary>
         GamePadState previousGamePadState = GamePad.GetState(PlayerIndex.One);
+        KeyboardState previousKeyboardState;
 
         public Controller()
         {
@@ -142,27 +143,27 @@ namespace EldaZa
 
             //keyboard mapping
             if (ks.IsKeyDown(Keys.LeftControl))
-                X.SetState(FigureState(previousGamePadState.Buttons.X));
-            // A held key reports Down on every frame if the pad button was released last frame,
-            // and Up if it was pressed. Keys never report Held.
+                X.SetState(FigureState(previousGamePadState.Buttons.X, Keys.LeftControl));
+            // A held key reports Down on its first frame and Held after that, or Held at once if
+            // the pad button was already pressed.
             if (ks.IsKeyDown(Keys.LeftShift))
-                Y.SetState(FigureState(previousGamePadState.Buttons.Y));
+                Y.SetState(FigureState(previousGamePadState.Buttons.Y, Keys.LeftShift));
             if (ks.IsKeyDown(Keys.LeftAlt))
-                B.SetState(FigureState(previousGamePadState.Buttons.B));
+                B.SetState(FigureState(previousGamePadState.Buttons.B, Keys.LeftAlt));
             if (ks.IsKeyDown(Keys.Space))
-                A.SetState(FigureState(previousGamePadState.Buttons.A));
+                A.SetState(FigureState(previousGamePadState.Buttons.A, Keys.Space));
             if (ks.IsKeyDown(Keys.Escape))
-                Back.SetState(FigureState(previousGamePadState.Buttons.Back));
+                Back.SetState(FigureState(previousGamePadState.Buttons.Back, Keys.Escape));
             if (ks.IsKeyDown(Keys.Q))
-                Start.SetState(FigureState(previousGamePadState.Buttons.Start));
+                Start.SetState(FigureState(previousGamePadState.Buttons.Start, Keys.Q));
             if (ks.IsKeyDown(Keys.Left))
-                Left.SetState(FigureState(previousGamePadState.DPad.Left));
+                Left.SetState(FigureState(previousGamePadState.DPad.Left, Keys.Left));
             if (ks.IsKeyDown(Keys.Right))
-                Right.SetState(FigureState(previousGamePadState.DPad.Right));
+                Right.SetState(FigureState(previousGamePadState.DPad.Right, Keys.Right));
             if (ks.IsKeyDown(Keys.Up))
-                Up.SetState(FigureState(previousGamePadState.DPad.Up));
+                Up.SetState(FigureState(previousGamePadState.DPad.Up, Keys.Up));
             if (ks.IsKeyDown(Keys.Down))
-                Down.SetState(FigureState(previousGamePadState.DPad.Down));
+                Down.SetState(FigureState(previousGamePadState.DPad.Down, Keys.Down));
 
             // Later keys win, so W and D together give (1, 0) and no diagonal. Arrow keys also
             // drive the directional buttons above.
@@ -193,8 +194,8 @@ namespace EldaZa
             if (ks.IsKeyDown(Keys.OemPeriod))
                 RStick.SetVal(new Vector2(.5f, -.5f));
 
-            // Only the pad state is kept. The keyboard has no previous-frame state.
             previousGamePadState = curGameState;
+            previousKeyboardState = ks;
         }
 
         /// <summary>
@@ -228,14 +229,15 @@ namespace EldaZa
             return _ret;
         }
         /// <summary>
-        /// Used for keyboard input. The result depends only on last frame's pad button.
+        /// Used for a keyboard key that is down now. The result depends on last frame's pad
+        /// button and key.
         /// </summary>
-        eState FigureState(ButtonState Prev)
+        eState FigureState(ButtonState Prev, Keys Key)
         {
-            if (Prev.Equals(ButtonState.Released))
+            if (Prev.Equals(ButtonState.Released) && !previousKeyboardState.IsKeyDown(Key))
                 return eState.Down;
-            else if (Prev.Equals(ButtonState.Pressed))
-                return eState.Up;
+            else if (Prev.Equals(ButtonState.Pressed) || previousKeyboardState.IsKeyDown(Key))
+                return eState.Held;
             return eState.NotHeld;
         }
         eState FigureState(float Prev, float Cur)

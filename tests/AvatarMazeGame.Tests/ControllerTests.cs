@@ -52,9 +52,10 @@ namespace AMG.Tests
                 Assert.True(controller.A.IsDown());
                 Assert.Equal(1, controller.LStick.Y);
 
-                // A held key reads Down again on every frame.
+                // A key still held on the next frame reads Held, not Down again.
                 Update(driver, controller);
-                Assert.True(controller.A.IsDown());
+                Assert.True(controller.A.IsHeld());
+                Assert.False(controller.A.IsDown());
 
                 driver.Key(SdlKeySpace, false);
                 driver.Key(SdlKeyW, false);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -47,6 +48,34 @@ namespace AMG.Tests
         }
 
         [Fact]
+        public void ContinueGlidesTheCameraToTheSavedZoom()
+        {
+            string saveDir;
+            using (GameDriver driver = new GameDriver())
+            {
+                saveDir = driver.SaveDir;
+                driver.NewGame();
+                // Zoom Out at level 3 lets the right stick zoom the camera out as far as 0.3.
+                driver.Game.ZoomLevel = 3;
+                driver.Pad.SetAxis(AMG.Stubs.VirtualGamePad.Axis.RightStickY, -1);
+                driver.Seconds(1);
+                driver.Pad.SetAxis(AMG.Stubs.VirtualGamePad.Axis.RightStickY, 0);
+                driver.EnterShop(0, 0);
+                driver.Press(Buttons.B);
+                driver.SaveLines();
+            }
+
+            using (GameDriver driver = new GameDriver(saveDir))
+            {
+                driver.ToTitleMenu();
+                driver.ChooseFromTitle(1);
+
+                FieldInfo zoom = typeof(AvatarMazeGame).GetField("m_CamT", BindingFlags.NonPublic | BindingFlags.Static);
+                Assert.Equal(0.3f, (float)zoom.GetValue(null), 2);
+            }
+        }
+
+        [Fact]
         public void ACutShortSaveShowsTheErrorAndDisablesContinue()
         {
             using (GameDriver driver = new GameDriver())
@@ -60,6 +89,14 @@ namespace AMG.Tests
                 Assert.False(driver.Menu(AvatarMazeGame.MenuState.Title).m_Entries[1].Enabled);
                 // The lines read before the cut keep their values.
                 Assert.Equal(120, driver.Game.Player.Coins);
+
+                // A save whose coin line is not a number is reported the same way.
+                driver.Press(Buttons.B);
+                File.WriteAllLines(driver.SaveFile, new[] { "many" });
+                printed = GameDriver.Printed(() => driver.ToTitleMenu());
+
+                Assert.Contains("Save Data Error", printed);
+                Assert.False(driver.Menu(AvatarMazeGame.MenuState.Title).m_Entries[1].Enabled);
             }
         }
     }

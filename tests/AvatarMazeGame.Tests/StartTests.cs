@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -35,6 +36,13 @@ namespace AMG.Tests
 
                 Assert.Equal(AvatarMazeGame.MenuState.Title, driver.Game.m_MenuState);
                 Assert.NotNull(Global.SaveDevice);
+
+                // Backing out to Start and picking storage again leaves one save device running.
+                driver.Step();
+                driver.Press(Buttons.B);
+                Assert.True(driver.Game.AwaitingStartPress);
+                driver.ToTitleMenu();
+                Assert.Single(driver.Game.Components.OfType<EasyStorage.SaveDevice>());
             }
         }
     }
