@@ -490,9 +490,10 @@ namespace AMG
 
         public void DuckMusic(float duration)
         {
-            // The fade target is the current volume times 0.25, which m_TotalMusicFadeTime happens
-            // to equal. A 0.5 volume drops to 0.125 and is restored once the duration has elapsed.
-            FadeMusic(MediaPlayer.Volume * m_TotalMusicFadeTime, m_TotalDuckFadeTime);
+            // The fade target is the current volume, without UpdateMusic's 0.8 scale, times 0.25,
+            // which m_TotalMusicFadeTime happens to equal. A 0.5 volume drops to 0.125 and is
+            // restored once the duration has elapsed.
+            FadeMusic(MediaPlayer.Volume / 0.8f * m_TotalMusicFadeTime, m_TotalDuckFadeTime);
             m_CurDuckTime = duration;
         }
 

@@ -14,9 +14,13 @@ namespace AMG.Tests
                 driver.LoadLevel("Level01");
                 Assert.Equal(3, driver.Game.CurrentLevel.m_Objects.OfType<Star>().Count());
                 Star star = driver.Find<Star>();
+                driver.Until(() => driver.Get<float>("m_CurMusicFadeTime") <= 0);
 
                 driver.Teleport(star.Position);
                 driver.Step();
+
+                // The music ducks to a quarter of the user's volume.
+                Assert.Equal(driver.Get<float>("m_MusicVolume") * 0.25f, driver.Get<float>("m_FadeVolTo"), 3);
 
                 Assert.False(star.IsAlive);
                 Assert.True(driver.Game.StarsCleared[0]);
