@@ -1192,7 +1192,7 @@ namespace AMG
                                 writer.WriteLine(coinCountToSave.ToString(CultureInfo.InvariantCulture));
                                 writer.WriteLine(GetLevelsClearedString());
                                 writer.WriteLine(GetItemsPurchasedString());
-                                writer.WriteLine(GetStarsClearedFromString());
+                                writer.WriteLine(GetStarsClearedString());
                                 writer.WriteLine(m_SFXVolume.ToString(CultureInfo.InvariantCulture));
                                 writer.WriteLine(m_MusicVolume.ToString(CultureInfo.InvariantCulture));
                                 writer.WriteLine(m_CurrentSuit.ToString(CultureInfo.InvariantCulture));
@@ -1270,7 +1270,7 @@ namespace AMG
             }
         }
 
-        string GetStarsClearedFromString()
+        string GetStarsClearedString()
         {
             String result = "";
             for (int i = 0; i < TOTAL_STARS; ++i)
@@ -1795,10 +1795,10 @@ namespace AMG
             // The purchase state is recorded before A is handled. This lets the code tell a new
             // purchase apart from re-selecting an owned item, and only the latter gets the
             // "already purchased" speech.
-            bool purchaeStateAlready = item.m_Purchased;
+            bool purchaseStateAlready = item.m_Purchased;
             if (m_Controller.A.IsDown())
             {
-                if (!purchaeStateAlready)
+                if (!purchaseStateAlready)
                 {
                     if (item.Price <= Player.Coins)
                     {
@@ -1825,7 +1825,7 @@ namespace AMG
                     {
                         m_ShopSpeech = item.m_Name == "Membership Card" ? "Great choice! Now you'll get the special membership discount!" :
                             "Thank you. Is there anything else you'd like?";
-                        if (purchaeStateAlready && !(item.m_Name == "Yellow Key")
+                        if (purchaseStateAlready && !(item.m_Name == "Yellow Key")
                             && !(item.m_Name == "Blue Key")
                             && !(item.m_Name == "Red Key"))
                         {

@@ -127,8 +127,8 @@ namespace AMG
 				Position.Y, Position.Z);
 
 
-			Vector3 NextPosition = m_Game.Player.NextPosition;
-			bool isAlreadyInZone = NextPosition.X > areaMin.X && NextPosition.X < areaMax.X && NextPosition.Z > areaMin.Y && NextPosition.Z < areaMax.Y;
+			Vector3 nextPosition = m_Game.Player.NextPosition;
+			bool isAlreadyInZone = nextPosition.X > areaMin.X && nextPosition.X < areaMax.X && nextPosition.Z > areaMin.Y && nextPosition.Z < areaMax.Y;
 
 			if (isAlreadyInZone)
 			{

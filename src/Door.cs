@@ -33,8 +33,8 @@ namespace AMG
             // Tests where the player is about to move, so the bounce happens before the player
             // enters. Bounds are strict, so the exact edge does not block. This fires every frame
             // the player is inside.
-            bool testiff = (newPosition.X > areaMin.X && newPosition.X < areaMax.X && newPosition.Z > areaMin.Y && newPosition.Z < areaMax.Y);
-            if (testiff)
+            bool isInArea = (newPosition.X > areaMin.X && newPosition.X < areaMax.X && newPosition.Z > areaMin.Y && newPosition.Z < areaMax.Y);
+            if (isInArea)
             {
                 OnTrigger();
             }

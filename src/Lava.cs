@@ -80,10 +80,10 @@ namespace AMG
 				return;
 			}
 
-			Vector3 NextPosition = m_Game.Player.NextPosition;
+			Vector3 nextPosition = m_Game.Player.NextPosition;
 			// The test uses the player's next position, not the current one. The bounds are
 			// strict, so standing exactly on an edge does not trigger.
-			bool isAlreadyInZone = NextPosition.X > areaMin.X && NextPosition.X < areaMax.X && NextPosition.Z > areaMin.Y && NextPosition.Z < areaMax.Y;
+			bool isAlreadyInZone = nextPosition.X > areaMin.X && nextPosition.X < areaMax.X && nextPosition.Z > areaMin.Y && nextPosition.Z < areaMax.Y;
 
 			if (isAlreadyInZone)
 			{

@@ -167,25 +167,25 @@ namespace AMG
                             break;
                         case "PURPLEBARRIER":
 
-                                Lava lava = new Lava(m_Game, "purple",
+                                Lava purpleBarrier = new Lava(m_Game, "purple",
                                     new Vector3(Global.ParseFloat(data[1]), Name == "Title" ? Global.ParseFloat(data[2]) : 0, Global.ParseFloat(data[3])),
                                     Content.Load<Model>("Barrier"), Content.Load<Texture2D>("Textures/PurpleBarrier"),
                                     Global.ParseFloat(data[4]), Global.ParseFloat(data[5]), Content.Load<SoundEffect>("Audio/BarrierDestroy"));
-                                m_Objects.Add(lava);
+                                m_Objects.Add(purpleBarrier);
                                 break;
                         case "YELLOWBARRIER":
-                                Lava lava2 = new Lava(m_Game, "yellow",
+                                Lava yellowBarrier = new Lava(m_Game, "yellow",
                                     new Vector3(Global.ParseFloat(data[1]), Name == "Title" ? Global.ParseFloat(data[2]) : 0, Global.ParseFloat(data[3])),
                                     Content.Load<Model>("Barrier"), Content.Load<Texture2D>("Textures/YellowBarrier"),
                                     Global.ParseFloat(data[4]), Global.ParseFloat(data[5]), Content.Load<SoundEffect>("Audio/BarrierDestroy"));
-                                m_Objects.Add(lava2);
+                                m_Objects.Add(yellowBarrier);
                                 break;
                         case "ORANGEBARRIER":
-                                Lava lava3 = new Lava(m_Game, "orange",
+                                Lava orangeBarrier = new Lava(m_Game, "orange",
                                     new Vector3(Global.ParseFloat(data[1]), Name == "Title" ? Global.ParseFloat(data[2]) : 0, Global.ParseFloat(data[3])),
                                     Content.Load<Model>("Barrier"), Content.Load<Texture2D>("Textures/OrangeBarrier"),
                                     Global.ParseFloat(data[4]), Global.ParseFloat(data[5]), Content.Load<SoundEffect>("Audio/BarrierDestroy"));
-                                m_Objects.Add(lava3);
+                                m_Objects.Add(orangeBarrier);
                                 break;
                         case "DECO":
 

@@ -632,7 +632,7 @@ namespace AMG {
 			// Move the player forward
 			Vector3 oldPos = m_Position;
 			Vector3 newPos = m_Position + localVelocity;
-			bool somethingCollided = false;
+			bool moveFound = false;
 			
 			for (int i = 0; i < 3; ++i)
 			{
@@ -669,7 +669,7 @@ namespace AMG {
 				// If neither axis moved, the next pass retries from a point shifted sideways.
 				if (oldPos != newPos)
 				{
-					somethingCollided = true;
+					moveFound = true;
 
 					// On a sideways retry, the accepted direction is rescaled to the original step
 					// length, measured from the real position.
@@ -691,7 +691,7 @@ namespace AMG {
 
 			// When every attempt was blocked, the next position stays where it is, so
 			// ApplyMovement leaves the player in place.
-			if (!somethingCollided)
+			if (!moveFound)
 				newPos = m_Position;
 
 			m_NextPosition = newPos;
