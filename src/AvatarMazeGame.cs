@@ -490,10 +490,9 @@ namespace AMG
 
         public void DuckMusic(float duration)
         {
-            // The fade target is the current volume, without UpdateMusic's 0.8 scale, times 0.25,
-            // which m_TotalMusicFadeTime happens to equal. A 0.5 volume drops to 0.125 and is
-            // restored once the duration has elapsed.
-            FadeMusic(MediaPlayer.Volume / 0.8f * m_TotalMusicFadeTime, m_TotalDuckFadeTime);
+            // The fade target is the current volume, without UpdateMusic's 0.8 scale, times 0.25.
+            // A 0.5 volume drops to 0.125 and is restored once the duration has elapsed.
+            FadeMusic(MediaPlayer.Volume / 0.8f * 0.25f, m_TotalDuckFadeTime);
             m_CurDuckTime = duration;
         }
 
@@ -1777,8 +1776,8 @@ namespace AMG
             {
                 m_FireworksManager.LaunchZone_X_Min = (int)playerPos.X - 700;
                 // Fireworks launch from 700 units behind the scrolling credits object to 10 units
-                // behind it. MAX_ITEM_LEVEL is used here only as the number 10.
-                m_FireworksManager.LaunchZone_X_Max = (int)playerPos.X - MAX_ITEM_LEVEL;
+                // behind it.
+                m_FireworksManager.LaunchZone_X_Max = (int)playerPos.X - 10;
                 m_FireworksManager.Update(gameTime);
             }
         }
@@ -2492,7 +2491,7 @@ namespace AMG
                     }
                 }
                 m_SpriteBatch.DrawString(m_ShopFontBig, "Shop Keep:", new Vector2(base.GraphicsDevice.Viewport.TitleSafeArea.Left + 180,
-                base.GraphicsDevice.Viewport.TitleSafeArea.Top + MAX_ITEM_LEVEL), Color.White);
+                base.GraphicsDevice.Viewport.TitleSafeArea.Top + 10), Color.White);
                 m_SpriteBatch.DrawString(m_ShopFont, m_ShopSpeech,
                     new Vector2(base.GraphicsDevice.Viewport.TitleSafeArea.Left + 200,
                         base.GraphicsDevice.Viewport.TitleSafeArea.Top + 50),

@@ -26,7 +26,7 @@ namespace AMG
 		static Random random = new Random();
 
 		private const float translationRate = 10.0f;
-		private const float rotationRate = 3.1415927f * 3; // 3 revs
+		private const float rotationRate = MathHelper.Pi * 3; // 3 revs
 		/// <summary>
 		/// The shader amounts scale with m_CurShatterAmount, which is 0 to 2 seconds. At the end
 		/// that is 10 * 2 = 20 of translation and 3π * 2 = 6π, or three revolutions.

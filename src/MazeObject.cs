@@ -122,8 +122,8 @@ namespace AMG
             Rotation += new Vector2(0, amount);
             // Wraps by one full turn and only when passing 2π upward. Negative amounts are never
             // wrapped.
-            if (Rotation.Y > 2 * MathHelper.Pi)
-                Rotation -= new Vector2(0, 2*MathHelper.Pi);
+            if (Rotation.Y > MathHelper.TwoPi)
+                Rotation -= new Vector2(0, MathHelper.TwoPi);
         }
     }
 }

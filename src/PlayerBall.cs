@@ -80,9 +80,9 @@ namespace AMG {
 			blendedAnimation = new AvatarBlendedAnimation(IdleAnim);
 
 			// create the buffers once
-            worldBones = new List<Matrix>(71);
+            worldBones = new List<Matrix>(BoneCount);
             // The list is filled to the bone count so BonesToWorldSpace can assign by index.
-            for(int i=0; i<71; i++)
+            for(int i=0; i<BoneCount; i++)
             {
                 worldBones.Add(Matrix.Identity);
             }
@@ -189,9 +189,9 @@ namespace AMG {
 					case 8:		return baseMagnetRadius + 320;
 					case 9:		return baseMagnetRadius + 420;
 					case 10:	return baseMagnetRadius + 570;
-					// Levels outside 1–10 give 30, which equals the base radius. At level 10 the
-					// radius is 30 + 570 = 600.
-					default:	return 30;
+					// Levels outside 1–10 fall back to the base radius. At level 10 the radius is
+					// 30 + 570 = 600.
+					default:	return baseMagnetRadius;
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace AMG {
 			int coinsToGive = m_Game.Player.UnlockedItem("W-Coins") ? amount * 2 : amount;
 
 			// Coins are capped at 9999 after any W-Coins doubling.
-			m_Coins = Math.Min(m_Coins + coinsToGive, 9999);
+			m_Coins = Math.Min(m_Coins + coinsToGive, AvatarMazeGame.COIN_MAX);
 		}
 		
 		public void PlayVictoryAnimX()
@@ -341,9 +341,9 @@ namespace AMG {
 		{
 			// Step up the ability level but max out at 10 of each
 			if (item.m_Name == "Speed Boost")
-				SpeedBoostLevel = Math.Min(SpeedBoostLevel + 1, 10);
+				SpeedBoostLevel = Math.Min(SpeedBoostLevel + 1, AvatarMazeGame.MAX_ITEM_LEVEL);
 			else if (item.m_Name == "Red Suit")
-				MagnetLevel = Math.Min(MagnetLevel + 1, 10);
+				MagnetLevel = Math.Min(MagnetLevel + 1, AvatarMazeGame.MAX_ITEM_LEVEL);
 
 			m_ItemsOwned[item.m_Name] = true;
 		}

@@ -55,7 +55,7 @@ namespace AMG
                 if (dist < m_TriggerRadius)
                 {
                     // The tip is rewritten on every frame the player stays near.
-                    m_Game.TipString = "                         Press |[A]| to enter level";
+                    m_Game.TipString = "                         Press " + AvatarMazeGame.TOKEN_A_BUTTON + " to enter level";
                     if (AvatarMazeGame.m_Controller.A.IsDown() || AvatarMazeGame.m_Controller.X.IsDown())
                         m_Game.RequestLevelLoad(m_TargetLevel);
 
