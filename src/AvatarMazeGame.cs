@@ -462,7 +462,7 @@ namespace AMG
             Camera.Mass = 50;
             Camera.AspectRatio =
                 (float)graphics.GraphicsDevice.Viewport.Width /
-                (float)graphics.GraphicsDevice.Viewport.Height;
+                graphics.GraphicsDevice.Viewport.Height;
 
             Camera.Reset();
             #endregion
@@ -1421,7 +1421,7 @@ namespace AMG
                     case 2: 
                     case 10: 
                     case 15: PlaySong(m_LevelSong_circusBox); lightDir = new Vector3(-0.3899993f, -1, 1); break;
-                    case 20: PlaySong(m_LevelSong_Final); lightDir = new Vector3((float)-3 / 4, -1, 1); break;
+                    case 20: PlaySong(m_LevelSong_Final); lightDir = new Vector3(-0.75f, -1, 1); break;
                     default: break;
                 }
             }
@@ -2555,10 +2555,8 @@ namespace AMG
             {
                 // Each mesh must use BasicEffect, because a different effect fails this cast.
                 // Models with their own effect go through the overload above.
-                foreach (BasicEffect effect in mesh.Effects)
+                foreach (BasicEffect be in mesh.Effects)
                 {
-                    BasicEffect be = (BasicEffect)effect;
-                    
                     be.World = modelTransforms[mesh.ParentBone.Index] * worldMatrix;
                     be.View = Camera.View;
                     be.Projection = Camera.Projection;

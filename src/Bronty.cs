@@ -53,7 +53,7 @@ namespace AMG
 			areaMax.Y = position.Z + 75;
 
 			// Flip to face player
-			Rotation = new Vector2(Rotation.X, (float)Math.PI);
+			Rotation = new Vector2(Rotation.X, MathHelper.Pi);
 
 			CustomDrawOnly = true;
 
@@ -89,7 +89,7 @@ namespace AMG
 
 				// Clamping returns the constant itself, so the exact float equality below does
 				// become true.
-				m_CurShatterAmount = (float)Math.Min(shatterDuration, m_CurShatterAmount + elapsedSeconds);
+				m_CurShatterAmount = Math.Min(shatterDuration, m_CurShatterAmount + elapsedSeconds);
 
 				if (m_CurShatterAmount == shatterDuration)
 				{

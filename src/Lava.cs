@@ -25,8 +25,7 @@ namespace AMG
 			YScale = maxScale;
 
 			//Set up trigger area
-            var meshAdd = Model.Meshes[0];
-            BoundingSphere bs = meshAdd.BoundingSphere;
+            BoundingSphere bs = Model.Meshes[0].BoundingSphere;
 
 			float halfX = Scale.X * 0.5f;
 			float halfY = Scale.Y * 0.5f;

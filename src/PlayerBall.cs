@@ -272,10 +272,7 @@ namespace AMG {
 					// Adjust the position of the previous item
 					// so it doesn't get dropped there
 					if (value != null)
-						m_HeldItem.Position = new Vector3(
-							value.Position.X,
-							value.Position.Y,
-							value.Position.Z);
+						m_HeldItem.Position = value.Position;
 
 
 					m_HeldItem.NotifyBeingDropped();
@@ -406,10 +403,9 @@ namespace AMG {
 			{
 				// Needs a loaded renderer, since it reads its bind pose and parent bones.
 				BonesToWorldSpace(avatarRenderer, blendedAnimation, worldBones);
-                Matrix mat = Matrix.CreateScale(1 / 60f) *
+                return Matrix.CreateScale(1 / 60f) *
                     Matrix.CreateRotationY(MathHelper.ToRadians(-90)) *
                     worldBones[RightHandBone];
-                return mat;
             }
 		}
         private static void BonesToWorldSpace(AvatarRenderer renderer, IAvatarAnimation animation, List<Matrix> boneToUpdate)
@@ -642,9 +638,7 @@ namespace AMG {
 				// on the negative side, so the collision box is not centred on the position.
 				dV = new Vector3((movement.X > 0) ? m_Radius : -(m_Radius - 6), 0, 0);
 				
-				bool IsHole = false;
-				
-				if (IsHole == false && WillCollide(heightMapInfo, newPos + dV))
+				if (WillCollide(heightMapInfo, newPos + dV))
 					newPos.X = oldPos.X;
 
 
@@ -656,10 +650,9 @@ namespace AMG {
 				Vector3 dVR = new Vector3(dV.X + m_Radius, dV.Y, dV.Z);
 				Vector3 dVL = new Vector3(dV.X - 6 , dV.Y, dV.Z);
 				
-				if (IsHole == false &&
-					(heightMapInfo.GetHeight(newPos + dV) != 0 ||
-					 heightMapInfo.GetHeight(newPos + dVR) != 0 ||
-					 heightMapInfo.GetHeight(newPos + dVL) != 0))
+				if (heightMapInfo.GetHeight(newPos + dV) != 0 ||
+					heightMapInfo.GetHeight(newPos + dVR) != 0 ||
+					heightMapInfo.GetHeight(newPos + dVL) != 0)
 				{
 					newPos.Z = oldPos.Z;
 				}
